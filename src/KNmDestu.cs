@@ -48,8 +48,10 @@ namespace KNmDestuBD
         #region IAppServer Members
 
         /// <summary>
-        /// Retries once after a communication failure or a timeout. An exception thrown by the
-        /// retry is not caught again here, so it reaches the COM caller unwrapped.
+        /// Retries once after a communication failure. After a timeout it reconnects but does not
+        /// send the delta again, since the server may already have applied it; the timeout is
+        /// reported with the inactivity message. An exception thrown by the retry is not caught
+        /// again here, so it reaches the COM caller unwrapped.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -77,9 +79,7 @@ namespace KNmDestuBD
             catch (TimeoutException timeEx)
             {
                 InicializaServer();
-                object objd = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (objd == null) return System.DBNull.Value;
-                return objd;
+                throw new COMException(timeEx.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -296,15 +296,12 @@ namespace KNmDestuBD
 
         /// <summary>
         /// Rebuilds the channel from the stored arguments, then logs in again with the stored
-        /// payload. If ProgramLogin returns 1, it throws with the server's error text, which stops
-        /// the retry in the caller.
+        /// payload. If ProgramLogin returns 1, it throws with its error text, which stops the retry
+        /// in the caller.
         /// </summary>
         void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // ProgramLogin returns 0 on a communication failure or a timeout, so a reconnect whose
-            // login also fails to reach the server passes this check, and the caller's retry then
-            // fails on its own.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -315,13 +312,14 @@ namespace KNmDestuBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel without closing the previous one.
+            // Aborts the previous channel, which a lost connection may have faulted.
+            if (com != null) ((IClientChannel)com).Abort();
             com = new ServiceWrapper<KNmDestuBD.ServiceReference.IKNmDestuWCF>(valueA, valueB).Channel;
         }
 
         /// <summary>
         /// The payload is stored before the call, so InicializaServer reuses it even if this login
-        /// fails. A communication failure or a timeout returns 0, with the transport message in
+        /// fails. A communication failure or a timeout returns 1, with the transport message in
         /// p_txtError and 0 in p_data_out; they are not thrown.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
@@ -345,13 +343,13 @@ namespace KNmDestuBD
             {
                 p_data_out = 0;
                 p_txtError = Ce.Message;
-                ret_value = 0;
+                ret_value = 1;
             }
             catch (TimeoutException timeEx)
             {
                 p_data_out = 0;
                 p_txtError = timeEx.Message;
-                ret_value = 0;
+                ret_value = 1;
             }
             catch (Exception e)
             {
@@ -547,8 +545,10 @@ namespace KNmDestuBD
         }
 
         /// <summary>
-        /// Retries once after a communication failure or a timeout. The cast is repeated inside
-        /// each catch because objv goes out of scope when the try block ends.
+        /// Retries once after a communication failure. After a timeout it reconnects but does not
+        /// send the statement again, since the server may already have executed it; the timeout is
+        /// reported with the inactivity message. The cast is repeated inside the catch because objv
+        /// goes out of scope when the try block ends.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -575,10 +575,7 @@ namespace KNmDestuBD
             catch (TimeoutException timeEx)
             {
                 InicializaServer();
-                object[] objv = (object[])pDataIN;
-                object[] obj;
-                rev = com.EjecutarSQL(objv, out obj, out pStError);
-                pDataOUT = obj;
+                throw new COMException(timeEx.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

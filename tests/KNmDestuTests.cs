@@ -1,8 +1,11 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using AppServer;
 using KNmDestuBD;
 using Xunit;
@@ -11,6 +14,7 @@ public class KNmDestuTests : IDisposable
 {
     readonly int port = FreePort();
     readonly KNmDestu server = new KNmDestu();
+    readonly TextWriter console = Console.Out;
     ServiceHost host;
 
     public KNmDestuTests()
@@ -22,6 +26,7 @@ public class KNmDestuTests : IDisposable
     {
         try { server.Dispose(); } catch (CommunicationException) { }
         host.Abort();
+        Console.SetOut(console);
     }
 
     static int FreePort()
@@ -50,6 +55,24 @@ public class KNmDestuTests : IDisposable
     {
         host.Abort();
         host = AppServerStandIn.Open(port);
+    }
+
+    // The stand-in logs each delta and statement that it applies; this log takes a second a line,
+    // so the reply comes after the half second that SlowReplies leaves the channel to wait.
+    class SlowLog : StringWriter
+    {
+        public override void WriteLine(string value)
+        {
+            Thread.Sleep(1000);
+            base.WriteLine(value);
+        }
+    }
+
+    void SlowReplies()
+    {
+        Console.SetOut(new SlowLog());
+        var channel = (IContextChannel)typeof(KNmDestu).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+        channel.OperationTimeout = TimeSpan.FromMilliseconds(500);
     }
 
     [Fact]
@@ -99,6 +122,9 @@ public class KNmDestuTests : IDisposable
         Assert.Equal(new object[] { "SELECT 1" }, dataOut);
         Assert.Equal(1, server.EjecutarSQL(new object[] { "" }, out dataOut, out error));
         Assert.Contains("SQL", error);
+        SlowReplies();
+        var e = Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "UPDATE T SET A = 1" }, out dataOut, out error));
+        Assert.Contains("El tiempo de inactividad", e.Message);
     }
 
     [Fact]
@@ -126,6 +152,9 @@ public class KNmDestuTests : IDisposable
         Assert.Equal(DBNull.Value, midas.AS_ApplyUpdates("dspEmpleados", "delta", 0, out errorCount, ref ownerData));
         Assert.Equal(0, errorCount);
         Assert.Equal("delta", ownerData);
+        SlowReplies();
+        var e = Assert.Throws<COMException>(() => midas.AS_ApplyUpdates("dspEmpleados", "delta", 0, out errorCount, ref ownerData));
+        Assert.Contains("El tiempo de inactividad", e.Message);
     }
 
     [Fact]
@@ -158,6 +187,9 @@ public class KNmDestuTests : IDisposable
         RestartServer();
         object dataOut;
         string error;
+        // Mono reports the lost session as a timeout: the statement is not sent again, but the
+        // next one goes through the new login.
+        Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
         Assert.Equal(0, server.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
         RestartServer();
         object parameters = new object[] { "p" }, ownerData = null;
@@ -180,13 +212,13 @@ public class KNmDestuTests : IDisposable
     }
 
     [Fact]
-    public void LoginToAServerThatHasGoneReturnsZeroWithTheTransportMessage()
+    public void LoginToAServerThatHasGoneFailsWithTheTransportMessage()
     {
         Login();
         host.Abort();
         object dataOut;
         string error;
-        Assert.Equal(0, server.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
+        Assert.Equal(1, server.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
         Assert.Equal(0, dataOut);
         Assert.False(string.IsNullOrEmpty(error));
     }

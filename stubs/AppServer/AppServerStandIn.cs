@@ -100,6 +100,7 @@ namespace AppServer
                 pStError = "Sentencia SQL vacía";
                 return 1;
             }
+            Console.WriteLine("EjecutarSQL: " + pDataIN[0] + ", usuario " + user);
             pDataOUT = pDataIN;
             return 0;
         }
@@ -107,6 +108,7 @@ namespace AppServer
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             RequireLogin();
+            Console.WriteLine("AS_ApplyUpdates: " + ProviderName + ", usuario " + user);
             ErrorCount = 0;
             OwnerData = Delta;
             return null;

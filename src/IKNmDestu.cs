@@ -10,7 +10,7 @@ namespace KNmDestuBD
     [Guid("7BD7B095-9F67-4F59-B080-533267C4BEB5")]
     public interface IKNmDestu
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         /// <summary>
         /// A return value of 1 signals login failure; InicializaServer treats it that way.
         /// </summary>

@@ -35,8 +35,8 @@ namespace KNmDestuBD
         /// Connection arguments from the last Set_Appserver call, reused by InicializaServer to
         /// rebuild the channel.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         /// <summary>
         /// Spanish text for the user appended to timeout and communication errors in place of the
@@ -301,20 +301,20 @@ namespace KNmDestuBD
         /// </summary>
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // Aborts the previous channel, which a lost connection may have faulted.
             if (com != null) ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<KNmDestuBD.ServiceReference.IKNmDestuWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KNmDestuBD.ServiceReference.IKNmDestuWCF>(host, port).Channel;
         }
 
         /// <summary>

@@ -104,7 +104,7 @@ namespace KNmDestuBD
             // DBNull becomes [""].
             if (Params is DBNull) Params = ""; 
             object[] objv; 
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             objv = (object[])Params;
             else
             { objv = new object[1]; objv[0] = Params; }
@@ -159,7 +159,7 @@ namespace KNmDestuBD
             {
                 // Reconnects after a communication failure but not after a timeout. A timeout is
                 // reported with the inactivity message instead.
-                return (object)com.AS_DataRequest(ProviderName, objv);
+                return com.AS_DataRequest(ProviderName, objv);
             }
             catch (FaultException ex)
             {
@@ -168,7 +168,7 @@ namespace KNmDestuBD
             catch (CommunicationException Ce)
             {
                 InicializaServer();
-                return (object)com.AS_DataRequest(ProviderName, objv);
+                return com.AS_DataRequest(ProviderName, objv);
             }
             catch (TimeoutException timeEx)
             {
@@ -186,7 +186,7 @@ namespace KNmDestuBD
         {
             try
             {
-                return (object)com.AS_GetProviderNames();
+                return com.AS_GetProviderNames();
             }
             catch (FaultException ex)
             {
@@ -195,7 +195,7 @@ namespace KNmDestuBD
             catch (CommunicationException Ce)
             {
                 InicializaServer();
-                return (object)com.AS_GetProviderNames();
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException timeEx)
             {
@@ -211,7 +211,7 @@ namespace KNmDestuBD
         {
             try
             {
-                return (object)com.AS_GetParams(ProviderName, ref OwnerData);
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -220,7 +220,7 @@ namespace KNmDestuBD
             catch (CommunicationException Ce)
             {
                 InicializaServer();
-                return (object)com.AS_GetParams(ProviderName, ref OwnerData);
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException timeEx)
             {
@@ -236,7 +236,7 @@ namespace KNmDestuBD
         {
             try
             {
-                return (object)com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -245,7 +245,7 @@ namespace KNmDestuBD
             catch (CommunicationException Ce)
             {
                 InicializaServer();
-                return (object)com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException timeEx)
             {
@@ -405,8 +405,7 @@ namespace KNmDestuBD
         {
             try
             {
-                DateTime obj = com.BuscarFechaServidor();
-                return obj;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {

@@ -22,7 +22,7 @@ namespace KNmDestuBD
         /// Holds the current WCF channel; it stays null until Set_Appserver runs, so every call
         /// made before that fails through the generic catch as a COMException.
         /// </summary>
-        private KNmDestuBD.ServiceReference.IKNmDestuWCF com = null;
+        private IKNmDestuWCF com = null;
         /// <summary>
         /// Last login payload, kept so InicializaServer can log in again with the same data after a
         /// reconnect.
@@ -314,7 +314,7 @@ namespace KNmDestuBD
             g_port = port;
             // Aborts the previous channel, which a lost connection may have faulted.
             if (com != null) ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<KNmDestuBD.ServiceReference.IKNmDestuWCF>(host, port).Channel;
+            com = new ServiceWrapper<IKNmDestuWCF>(host, port).Channel;
         }
 
         /// <summary>
